@@ -28,8 +28,8 @@ namespace Splendid_WPF
             }
             catch (Exception)
             {
-                // Any failure above falls back to the Traditional Chinese labels, not to English.
-                my_get_lang_string("0404");
+                // Any failure above falls back to the English labels of the "0400" default.
+                my_get_lang_string("0400");
             }
         }
 
