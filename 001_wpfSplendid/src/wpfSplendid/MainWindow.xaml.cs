@@ -492,8 +492,8 @@ namespace wpfSplendid
             }
             catch
             {
-                // The fallback is in slider units, so a bad value shows as +50, not as the centre.
-                m_old_temperature = 50;
+                // An unparsable value falls back to the centre (0), as the default "50" gives.
+                m_old_temperature = 0;
             }
         }
         /// <summary>
