@@ -38,8 +38,8 @@ namespace Demo_PictureCalibration
             p_stride = p_width * ((p_bitmapImage.Format.BitsPerPixel + 7) / 8);
             p_pixel = new byte[p_height * p_stride];
             tempImageFor.CopyPixels(p_pixel, p_stride, 0);
-            // The internal writeableBitmap, which GamutMapping writes into, is rebuilt from every
-            // newly read image.
+            // The internal writeableBitmap, which GamutMapping and ColorEnhancement write into, is
+            // rebuilt from every newly read image.
             Init_writeableBitmap(p_bitmapImage);
         }
 
@@ -153,7 +153,6 @@ namespace Demo_PictureCalibration
             byte[] inBGRBuffer = new byte[p_height * p_width * 3];
             byte[] outBGRBuffer = new byte[p_height * p_width * 3];
             inBGRBuffer = Pixel_ConvertToBGR(p_Pixel, p_height, p_width);
-            writeableBitmap = p_bitmapImage;
             if (p_mode == 1)
                 ColorEnhance_TN(ref inBGRBuffer[0], p_height, p_width, 0);
             else if (p_mode == 2)
