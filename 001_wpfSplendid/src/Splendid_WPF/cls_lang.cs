@@ -58,7 +58,7 @@ namespace Splendid_WPF
                 m_lan_str.m_str_Reset = "Reset";
                 // 中文繁體
             }
-            else if (p_ID == "0404")
+            else if (p_ID == "0404" || p_ID == "0c04" || p_ID == "1404")
             {
                 m_lan_str.m_str_Normal = "一般";
                 m_lan_str.m_str_Theater = "電影";

@@ -33,7 +33,7 @@ namespace wpfSplendid
                 if (process.Id != current.Id)
                 {
                     NativeMethods.SetForegroundWindow(process.MainWindowHandle);
-                    NativeMethods.ShowWindow(process.MainWindowHandle, WindowShowStyle.Show);
+                    NativeMethods.ShowWindow(process.MainWindowHandle, WindowShowStyle.Restore);
                     break;
                 }
             }

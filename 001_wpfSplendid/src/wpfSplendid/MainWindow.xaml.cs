@@ -458,7 +458,7 @@ namespace wpfSplendid
         private void my_back_old_setting()
         {
             WritePrivateProfileString("Main", "Mode", m_old_mode.ToString(), m_ini_file_path);
-            WritePrivateProfileString("Main", "ColorTemperature", m_old_temperature.ToString(), m_ini_file_path);
+            WritePrivateProfileString("Main", "ColorTemperature", (m_old_temperature + 50).ToString(), m_ini_file_path);
 
             System.Threading.Thread.Sleep(100);
             my_send_msg_ACMON(m_old_mode, false);
