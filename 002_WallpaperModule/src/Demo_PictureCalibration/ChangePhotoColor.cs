@@ -130,6 +130,7 @@ namespace Demo_PictureCalibration
                 catch (System.Exception e)
                 {
                     System.Diagnostics.Debug.WriteLine("DoGamutMapping Error : " + e.Message);
+                    return null;
                 }
 
                 p_Pixel = Pixel_ConvertRGBToBGRA(inBGRBuffer, p_height, p_width);
@@ -140,6 +141,7 @@ namespace Demo_PictureCalibration
             {
                 String temp = System.Convert.ToString(e);
                 System.Diagnostics.Debug.WriteLine("Error :" + temp);
+                return null;
             }
             return writeableBitmap;
         }

@@ -95,9 +95,11 @@ namespace WallpaperModule
         public byte Stop_Filewatcher()
         {
             byte l_result = 0x00;
-            // This only detaches the handler; the watcher keeps raising events, and a queued timer
-            // tick can still fire.
+            // Detaches the handler, stops the watcher and drops a pending timer tick; a run already
+            // under way finishes.
             m_watcher.Changed -= new FileSystemEventHandler(OnChanged);
+            m_watcher.EnableRaisingEvents = false;
+            m_Timer.Stop();
             return l_result;
         }
 
@@ -192,8 +194,11 @@ namespace WallpaperModule
                 {
                     string Name = "Control Panel";
                     RegistryKey pathkey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32).OpenSubKey(Name);
+                    RegistryKey l_controlPanelKey = pathkey;
                     pathkey = pathkey.OpenSubKey("Desktop");
+                    l_controlPanelKey.Close();
                     SourceJpg = (String)pathkey.GetValue("Wallpaper") ?? string.Empty;
+                    pathkey.Close();
                     System.Diagnostics.Debug.WriteLine("Get Win8 Picture location success!");
                 }
 
@@ -262,13 +267,14 @@ namespace WallpaperModule
         /// </summary>
         private bool ReadPhoto()
         {
+            Stream fileStream = null;
             try
             {
 
                 System.Diagnostics.Debug.WriteLine("Read Photo in");
 
                 //TO confirm photo is colorU or not;
-                Stream fileStream = File.Open(m_TemPhotoPath, FileMode.Open);
+                fileStream = File.Open(m_TemPhotoPath, FileMode.Open);
                 // DelayCreation lets the metadata be read without decoding the pixels.
                 BitmapFrame bitmapFrame = BitmapFrame.Create(fileStream, BitmapCreateOptions.DelayCreation, BitmapCacheOption.None);
                 BitmapMetadata bitmapMetadata = bitmapFrame.Metadata as BitmapMetadata;
@@ -306,6 +312,8 @@ namespace WallpaperModule
             catch (Exception e)
             {
                 System.Diagnostics.Debug.WriteLine("ReadPhoto ERROR" + e.Message);
+                if (fileStream != null)
+                    fileStream.Close();
                 return false;
             }
 
@@ -344,11 +352,12 @@ namespace WallpaperModule
 
         private void SaveWallpaper()
         {
+            FileStream outStream = null;
             try
             {
                 string l_userWallpaperPath = m_UserWallpaperPath;
                 JpegBitmapEncoder encoder = new JpegBitmapEncoder();
-                FileStream outStream = new FileStream(l_userWallpaperPath, FileMode.Create);
+                outStream = new FileStream(l_userWallpaperPath, FileMode.Create);
                 BitmapMetadata metadata = new BitmapMetadata("jpg");
                 JpegBitmapEncoder jpgBE = new JpegBitmapEncoder();
                 // The "ColorU" tag is what ReadPhoto checks to skip images already processed; it
@@ -361,13 +370,15 @@ namespace WallpaperModule
                 else
                     encoder.Frames.Add(BitmapFrame.Create(m_WritablePicture, null, metadata, null));
                 encoder.Save(outStream);
-                // If Save throws, outStream is not closed, and FileMode.Create has already
-                // truncated the wallpaper file.
+                // If Save throws, the catch closes outStream; FileMode.Create has already truncated
+                // the wallpaper file.
                 outStream.Close();
             }
             catch (Exception e)
             {
                 System.Diagnostics.Debug.WriteLine("Save Wallpaper ERROR" + e.Message);
+                if (outStream != null)
+                    outStream.Close();
             }
         }
 
