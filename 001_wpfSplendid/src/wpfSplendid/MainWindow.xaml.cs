@@ -82,9 +82,9 @@ namespace wpfSplendid
         private const string NOT_SUPPORT_MODE = "Splendid does not support current mode.";
         #endregion
         public string m_ini_file_path = "";
-        public int m_old_mode = 6;
+        public int m_old_mode = ACMON_USER.my_USER_MODE_FIXTEMPERATURE;
         public double m_old_temperature = 0;
-        public int m_nMode = 1;
+        public int m_nMode = ACMON_USER.my_USER_MODE_STANDARD;
 
 
 
@@ -415,21 +415,21 @@ namespace wpfSplendid
             slider_temperature.Value = m_old_temperature;
             // An unknown stored mode checks no button, and the manual panel is then moved out of
             // view.
-            if (m_old_mode == 6)
+            if (m_old_mode == ACMON_USER.my_USER_MODE_FIXTEMPERATURE)
             {
                 button_manual.IsChecked = true;
             }
-            else if (m_old_mode == 1)
+            else if (m_old_mode == ACMON_USER.my_USER_MODE_STANDARD)
             {
                 button_normal.IsChecked = true;
 
             }
-            else if (m_old_mode == 3)
+            else if (m_old_mode == ACMON_USER.my_USER_MODE_VIVID)
             {
                 button_vivid.IsChecked = true;
 
             }
-            else if (m_old_mode == 4)
+            else if (m_old_mode == ACMON_USER.my_USER_MODE_THEATER)
             {
                 button_theater.IsChecked = true;
             }
@@ -481,7 +481,7 @@ namespace wpfSplendid
             catch
             {
                 // Unparsable mode falls back to standard (1).
-                m_old_mode = 1;
+                m_old_mode = ACMON_USER.my_USER_MODE_STANDARD;
             }
             //temperature
             temp = new System.Text.StringBuilder(10);
