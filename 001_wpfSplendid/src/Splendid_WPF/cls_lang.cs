@@ -10,7 +10,7 @@ namespace Splendid_WPF
     public class cls_lang
     {
         public cls_lan_string m_lan_str;
-        [DllImport("kernel32.dll ")]
+        [DllImport("kernel32.dll")]
         public static extern int GetUserDefaultUILanguage();
         // en us : 0409
         public string m_lanID = "0400";

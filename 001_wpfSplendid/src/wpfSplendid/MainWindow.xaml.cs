@@ -356,20 +356,20 @@ namespace wpfSplendid
             my_read_ini(m_ini_file_path);
             my_UI_load_old_settings();
             my_UI_load_lang();
-            Timer_diaable_topmost();
+            Timer_disable_topmost();
             m_nMode = m_old_mode;
         }
         /// <summary>
         /// Every 100 ms the window takes focus; after the fifth tick Topmost is dropped so the
         /// window no longer stays above others.
         /// </summary>
-        private void Timer_diaable_topmost()
+        private void Timer_disable_topmost()
         {
-            m_Timer.Tick += new EventHandler(l_Timer_Tick);
+            m_Timer.Tick += new EventHandler(m_Timer_Tick);
             m_Timer.Interval = new TimeSpan(0, 0, 0, 0, 100);
             m_Timer.Start();
         }
-        private void l_Timer_Tick(object sender, EventArgs e)
+        private void m_Timer_Tick(object sender, EventArgs e)
         {
             if (m_timer_count > 3)
             {
@@ -391,10 +391,9 @@ namespace wpfSplendid
         }
         private void my_CheckACMON()
         {
-            // Only ACMON presence matters; iCount is not used afterward.
+            // Only ACMON presence matters.
             System.Diagnostics.Process[] pro = System.Diagnostics.Process.GetProcesses();
 
-            int iCount = 0;
             bool bExit = false;
             for (int i = 0; i < pro.Length; i++)
             {
@@ -404,7 +403,6 @@ namespace wpfSplendid
                     break;
                 }
                 bExit = false;
-                iCount = i;
             }
 
             if (!bExit)
@@ -445,7 +443,7 @@ namespace wpfSplendid
         /// <summary>
         /// set default mode , color temperature to 50
         /// </summary>
-        private void my_set_defult()
+        private void my_set_default()
         {
             slider_temperature.Value = 50;
             WritePrivateProfileString("Main", "ColorTemperature", "50", m_ini_file_path);
@@ -499,29 +497,28 @@ namespace wpfSplendid
         /// <summary>
         /// send msg to ACMON
         /// </summary>
-        /// <param name="m_mode"></param>
+        /// <param name="p_mode"></param>
         ///<param name="p_is_show_osd">if is true, the OSD will appear</param>
-        public bool my_send_msg_ACMON(int m_mode, bool p_is_show_osd)
+        public bool my_send_msg_ACMON(int p_mode, bool p_is_show_osd)
         {
             // FindWindow returns zero when no window has class and title "ACMON", and the message
             // is then skipped.
-            IntPtr pid = FindWindow("ACMON", "ACMON");
-            if (pid.ToString() != "0")
+            IntPtr hwnd = FindWindow("ACMON", "ACMON");
+            if (hwnd != IntPtr.Zero)
             {
-                int wParam = 0;
                 // 920 goes in the low word and the mode in the high word; mode 6 gives (6 << 16) +
                 // 920 = 394136.
-                wParam = my_MakeWParam(920, m_mode);
+                int wParam = my_MakeWParam(920, p_mode);
 
                 System.Windows.Forms.Message myMessage;
                 // 0x111 is WM_COMMAND; lParam 0 is sent when the OSD should show, 1 otherwise.
                 if (p_is_show_osd)
                 {
-                    myMessage = System.Windows.Forms.Message.Create(pid, 0x111, new System.IntPtr(wParam), new System.IntPtr(0));
+                    myMessage = System.Windows.Forms.Message.Create(hwnd, 0x111, new System.IntPtr(wParam), new System.IntPtr(0));
                 }
                 else
                 {
-                    myMessage = System.Windows.Forms.Message.Create(pid, 0x111, new System.IntPtr(wParam), new System.IntPtr(1));
+                    myMessage = System.Windows.Forms.Message.Create(hwnd, 0x111, new System.IntPtr(wParam), new System.IntPtr(1));
                 }
                 PostMessage(myMessage.HWnd, myMessage.Msg, myMessage.WParam, myMessage.LParam);
                 
@@ -549,7 +546,7 @@ namespace wpfSplendid
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void slider1_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        private void slider_temperature_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             Slider sd = sender as Slider;
             if (sd.Name == slider_temperature.Name)
