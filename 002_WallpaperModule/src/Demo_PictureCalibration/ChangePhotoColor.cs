@@ -16,7 +16,7 @@ namespace Demo_PictureCalibration
 
         //for GamutMapping
         [DllImportAttribute("ImageGMA.dll", EntryPoint = "DoGamutMapping", CallingConvention = CallingConvention.StdCall)]
-        public static extern Int32 DoGamutMapping(StringBuilder cSrcProf, StringBuilder cDestProf, ref byte rgbInBuffer, ref byte rgbOutBuffer, UInt32 iHight, UInt32 iWiidth);
+        public static extern Int32 DoGamutMapping(StringBuilder cSrcProf, StringBuilder cDestProf, ref byte rgbInBuffer, ref byte rgbOutBuffer, UInt32 iHeight, UInt32 iWidth);
 
         //for colorEnhancement
         [DllImportAttribute("ColorEnhanceMod.dll", EntryPoint = "ColorEnhance_IPS")]
@@ -49,7 +49,7 @@ namespace Demo_PictureCalibration
         }
 
         //Red Calibration
-        public WriteableBitmap RedFileter(WriteableBitmap p_bitmapImage, byte[] p_Pixel, Int32 p_height, Int32 p_stride, Int32 p_width)
+        public WriteableBitmap RedFilter(WriteableBitmap p_bitmapImage, byte[] p_Pixel, Int32 p_height, Int32 p_stride, Int32 p_width)
         {
             writeableBitmap = p_bitmapImage;
             Parallel.For(0, p_height, delegate(Int32 y)
@@ -96,10 +96,7 @@ namespace Demo_PictureCalibration
             {
                 // The native call maps in place: the same buffer is passed as both input and
                 // output.
-                byte[] inBGRBuffer = new byte[p_height * p_width * 3];
-                byte[] outBGRBuffer = new byte[p_height * p_width * 3];
-
-                inBGRBuffer = Pixel_ConvertToRGB(p_Pixel, p_height, p_width);
+                byte[] inRGBBuffer = Pixel_ConvertToRGB(p_Pixel, p_height, p_width);
 
                 if(p_Photofilepath.ToString() == "" || p_iccFilePath.ToString() == "")
                 {
@@ -114,16 +111,16 @@ namespace Demo_PictureCalibration
                     System.Diagnostics.Debug.WriteLine("p_height : " + p_height.ToString());
                     System.Diagnostics.Debug.WriteLine("p_width : " + p_width.ToString());
                     System.Diagnostics.Debug.WriteLine(p_iccFilePath.ToString());
-                    System.Diagnostics.Debug.WriteLine((inBGRBuffer.Length).ToString() + "      " + (p_height * p_width).ToString());
+                    System.Diagnostics.Debug.WriteLine((inRGBBuffer.Length).ToString() + "      " + (p_height * p_width).ToString());
                     // A source path not ending in lowercase ".jpg" is passed to the native library
                     // as the literal string "NULL".
                     if (TempString.EndsWith(".jpg", StringComparison.Ordinal))
-                        DoGamutMapping(p_Photofilepath, p_iccFilePath, ref inBGRBuffer[0], ref inBGRBuffer[0], Convert.ToUInt32(p_height), Convert.ToUInt32(p_width));
-                    else if (TempString.EndsWith(".jpg", StringComparison.Ordinal) == false)
+                        DoGamutMapping(p_Photofilepath, p_iccFilePath, ref inRGBBuffer[0], ref inRGBBuffer[0], Convert.ToUInt32(p_height), Convert.ToUInt32(p_width));
+                    else
                     {
                         StringBuilder temp = new StringBuilder();
                         temp.Append("NULL");
-                        DoGamutMapping(temp, p_iccFilePath, ref inBGRBuffer[0], ref inBGRBuffer[0], Convert.ToUInt32(p_height), Convert.ToUInt32(p_width));
+                        DoGamutMapping(temp, p_iccFilePath, ref inRGBBuffer[0], ref inRGBBuffer[0], Convert.ToUInt32(p_height), Convert.ToUInt32(p_width));
                     }
 
                 }
@@ -133,14 +130,13 @@ namespace Demo_PictureCalibration
                     return null;
                 }
 
-                p_Pixel = Pixel_ConvertRGBToBGRA(inBGRBuffer, p_height, p_width);
+                p_Pixel = Pixel_ConvertRGBToBGRA(inRGBBuffer, p_height, p_width);
                 // This writes into the bitmap built by GetPicturePixel, not into p_bitmapImage.
                 writeableBitmap.WritePixels(new Int32Rect(0, 0, p_width, p_height), p_Pixel, p_stride, 0);
             }
             catch (System.Exception e)
             {
-                String temp = System.Convert.ToString(e);
-                System.Diagnostics.Debug.WriteLine("Error :" + temp);
+                System.Diagnostics.Debug.WriteLine("Error :" + e);
                 return null;
             }
             return writeableBitmap;
@@ -152,9 +148,7 @@ namespace Demo_PictureCalibration
         /// </summary>
         public WriteableBitmap ColorEnhancement(WriteableBitmap p_bitmapImage, byte[] p_Pixel, Int32 p_height, Int32 p_stride, Int32 p_width, Int32 p_mode = 0x01)
         {
-            byte[] inBGRBuffer = new byte[p_height * p_width * 3];
-            byte[] outBGRBuffer = new byte[p_height * p_width * 3];
-            inBGRBuffer = Pixel_ConvertToBGR(p_Pixel, p_height, p_width);
+            byte[] inBGRBuffer = Pixel_ConvertToBGR(p_Pixel, p_height, p_width);
             if (p_mode == 1)
                 ColorEnhance_TN(ref inBGRBuffer[0], p_height, p_width, 0);
             else if (p_mode == 2)

@@ -47,7 +47,7 @@ namespace WallpaperModule
         private StringBuilder m_PhotoFilePath = new StringBuilder();
         private StringBuilder m_IcmFilePath = new StringBuilder();
         private string m_UserWallpaperPath = null;
-        private string m_TemPhotoPath = null;
+        private string m_TempPhotoPath = null;
         private System.Timers.Timer m_Timer = new System.Timers.Timer();
         private bool m_EditWallPaperStart = false;
         private BitmapImage m_bmp = new BitmapImage();
@@ -192,8 +192,7 @@ namespace WallpaperModule
                 //WinPath
                 if(m_WindowsVersion == WindowsVersion.win8)
                 {
-                    string Name = "Control Panel";
-                    RegistryKey pathkey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32).OpenSubKey(Name);
+                    RegistryKey pathkey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32).OpenSubKey("Control Panel");
                     RegistryKey l_controlPanelKey = pathkey;
                     pathkey = pathkey.OpenSubKey("Desktop");
                     l_controlPanelKey.Close();
@@ -209,13 +208,13 @@ namespace WallpaperModule
                 Guid g = Guid.NewGuid();
                 // The file is copied to a unique temp name so it can be decoded while the system
                 // may still hold or rewrite the original.
-                m_TemPhotoPath = System.Environment.GetEnvironmentVariable("TEMP") + "\\" + g.ToString() + ".jpg";
+                m_TempPhotoPath = System.Environment.GetEnvironmentVariable("TEMP") + "\\" + g.ToString() + ".jpg";
                 // The result of the copy is ignored; if it fails, ReadPhoto cannot open the temp
                 // file and returns false.
-                CopyDone(m_UserWallpaperPath, m_TemPhotoPath);
+                CopyDone(m_UserWallpaperPath, m_TempPhotoPath);
 
                 //Read Photo
-                if (ReadPhoto() == true)
+                if (ReadPhoto())
                 {
                     m_PhotoFilePath.Clear();
                     m_PhotoFilePath.Append(SourceJpg);
@@ -232,11 +231,11 @@ namespace WallpaperModule
                         
                         if (m_WritablePicture != null)
                             System.Diagnostics.Debug.WriteLine("ChangeWallPaper info : GamutMapping success!x86");
-                        else if (m_WritablePicture == null)
+                        else
                             System.Diagnostics.Debug.WriteLine("ChangeWallPaper info : GamutMapping Fail !x86");
 
-                        if (File.Exists(m_TemPhotoPath))
-                            File.Delete(m_TemPhotoPath);
+                        if (File.Exists(m_TempPhotoPath))
+                            File.Delete(m_TempPhotoPath);
                     }
                     //Color Enhancement
                     else if (p_MappingType == 1)
@@ -245,8 +244,8 @@ namespace WallpaperModule
                         SaveWallpaper();
                         System.Diagnostics.Debug.WriteLine("ChangeWallPaper info VivimodeTN success!");
 
-                        if (File.Exists(m_TemPhotoPath))
-                            File.Delete(m_TemPhotoPath);
+                        if (File.Exists(m_TempPhotoPath))
+                            File.Delete(m_TempPhotoPath);
                     }
 
                 }
@@ -255,8 +254,8 @@ namespace WallpaperModule
             catch (Exception e)
             {
                 System.Diagnostics.Debug.WriteLine("ChangeWallPaper ERROR" + e.Message);
-                if (File.Exists(m_TemPhotoPath))
-                    File.Delete(m_TemPhotoPath);
+                if (File.Exists(m_TempPhotoPath))
+                    File.Delete(m_TempPhotoPath);
                 m_EditWallPaperStart = false;
             }
         }
@@ -274,7 +273,7 @@ namespace WallpaperModule
                 System.Diagnostics.Debug.WriteLine("Read Photo in");
 
                 //TO confirm photo is colorU or not;
-                fileStream = File.Open(m_TemPhotoPath, FileMode.Open);
+                fileStream = File.Open(m_TempPhotoPath, FileMode.Open);
                 // DelayCreation lets the metadata be read without decoding the pixels.
                 BitmapFrame bitmapFrame = BitmapFrame.Create(fileStream, BitmapCreateOptions.DelayCreation, BitmapCacheOption.None);
                 BitmapMetadata bitmapMetadata = bitmapFrame.Metadata as BitmapMetadata;
@@ -286,8 +285,8 @@ namespace WallpaperModule
                     {
                         fileStream.Close();
                         System.Diagnostics.Debug.WriteLine("ReadFile info bitmapMetadata.ApplicationName == ColorU");
-                        if (File.Exists(m_TemPhotoPath))
-                            File.Delete(m_TemPhotoPath);
+                        if (File.Exists(m_TempPhotoPath))
+                            File.Delete(m_TempPhotoPath);
                         return false;
                     }
                 }
@@ -295,7 +294,7 @@ namespace WallpaperModule
                 System.Diagnostics.Debug.WriteLine("ReadFile info bitmapMetadata.ApplicationName != ColorU");
                 //Get PhotoFile and draw out writablebitmap for calibarion
                 fileStream.Close();
-                fileStream = File.Open(m_TemPhotoPath, FileMode.Open);
+                fileStream = File.Open(m_TempPhotoPath, FileMode.Open);
                 m_bmp = new BitmapImage();
                 m_bmp.BeginInit();
                 // OnLoad decodes everything at EndInit, so the stream can be closed and the temp
@@ -325,7 +324,7 @@ namespace WallpaperModule
         /// Tries up to 5 times, 500 ms apart (about 2 seconds in all), to cope with the source file
         /// being locked. Returns whether a copy succeeded.
         /// </summary>
-        private bool CopyDone(string p_SourceFile, string p_DestnationFile)
+        private bool CopyDone(string p_SourceFile, string p_DestinationFile)
         {
             bool Done = false;
             int i = 0;
@@ -334,9 +333,9 @@ namespace WallpaperModule
 
                 try
                 {
-                    if (File.Exists(p_DestnationFile))
-                        File.Delete(p_DestnationFile);
-                    File.Copy(p_SourceFile, p_DestnationFile, true);
+                    if (File.Exists(p_DestinationFile))
+                        File.Delete(p_DestinationFile);
+                    File.Copy(p_SourceFile, p_DestinationFile, true);
                     i = 5;
                     Done = true;
                 }
@@ -355,11 +354,9 @@ namespace WallpaperModule
             FileStream outStream = null;
             try
             {
-                string l_userWallpaperPath = m_UserWallpaperPath;
                 JpegBitmapEncoder encoder = new JpegBitmapEncoder();
-                outStream = new FileStream(l_userWallpaperPath, FileMode.Create);
+                outStream = new FileStream(m_UserWallpaperPath, FileMode.Create);
                 BitmapMetadata metadata = new BitmapMetadata("jpg");
-                JpegBitmapEncoder jpgBE = new JpegBitmapEncoder();
                 // The "ColorU" tag is what ReadPhoto checks to skip images already processed; it
                 // must match that literal.
                 metadata.ApplicationName = m_ApplicationName;
@@ -388,8 +385,8 @@ namespace WallpaperModule
             // The timer path always uses gamut mapping (type 0).
             m_Timer.Stop();
             ChangeWallPaper(0);
-            if (File.Exists(m_TemPhotoPath))
-                File.Delete(m_TemPhotoPath);
+            if (File.Exists(m_TempPhotoPath))
+                File.Delete(m_TempPhotoPath);
         }
         #endregion
     }
